@@ -30,12 +30,11 @@ namespace dfPackageClient.Tests
             return folder;
         }
 
-        // a workspace opened as the main window opens it, and a repository folder beside it
+        // a new workspace, set as the main window sets it, and a repository folder beside it
         public static string NewWorkspace(out string repository)
         {
             string folder = NewFolder();
-            DataFlexWorkspace.CreateNewWorkspace("19.1", folder, "Main.sws", "Main");
-            dfpClientForm.dfws = new DataFlexWorkspace(Path.Combine(folder, "Main.sws"));
+            dfpClientForm.dfws = DataFlexWorkspace.CreateNewWorkspace("19.1", folder, "Main.sws", "Main");
             repository = NewFolder();
             dfpClientForm.currentRepositoryAddress = repository;
             Chilkat.Zip.Unlocked = true;
