@@ -133,7 +133,7 @@ namespace dfPackageClient
                 return;
             }
 
-            if (dfpClientForm.currentRepositoryAddress.Substring(0,7).ToUpper().Equals("HTTP://"))
+            if (dfpClientForm.currentRepositoryAddress.ToUpper().StartsWith("HTTP://") || dfpClientForm.currentRepositoryAddress.ToUpper().StartsWith("HTTPS://"))
             {
                 HttpClient hc = new HttpClient();
                 hc.BaseAddress = new Uri(dfpClientForm.currentRepositoryAddress);
@@ -410,7 +410,7 @@ namespace dfPackageClient
                         success = componentZip.OpenZip(tempComponentpath); // Chilkat
                         if (true != success)
                         {
-                            throw new Exception("Unable to open component file!", new Exception(zip.LastErrorText));
+                            throw new Exception("Unable to open component file!", new Exception(componentZip.LastErrorText));
                         }
 
                         componentZip.Extract(extractPath);
@@ -711,6 +711,7 @@ namespace dfPackageClient
                             catch (Exception e1)
                             {
                                 _worker.ReportProgress(0, "Error deleting Library Folder - " + e1.Message);
+                                throw;
                             }
                         }
                         _worker.ReportProgress(0, "Remove Library from workspace");

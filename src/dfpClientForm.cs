@@ -39,7 +39,7 @@ namespace dfPackageClient
             currentRepositoryAddress = repositoryTxt.Text;
             dfPackageVersion pv = new dfPackageVersion();
             pv.Package = new dfPackage() { Name = packageTxt.Text };
-            if (currentRepositoryAddress.ToUpper().StartsWith("HTTP://"))
+            if (currentRepositoryAddress.ToUpper().StartsWith("HTTP://") || currentRepositoryAddress.ToUpper().StartsWith("HTTPS://"))
             {
                 // in an http repository the package is its version id
                 Guid versionId;

@@ -18,6 +18,7 @@ namespace dfPackageClient
                                                    (parent.Location.Y + (parent.Height / 2)) - (ok.Height / 2));
             ok.msgLabel.Text = message;
             ok.ShowDialog();
+            ok.Dispose();
         }
 
         private void okBtn_Click(object sender, EventArgs e)

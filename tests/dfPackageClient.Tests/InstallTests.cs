@@ -29,6 +29,13 @@ namespace dfPackageClient.Tests
                 Assert.Equal("Package installed", texts[1]);
                 Assert.True(File.Exists(Path.Combine(ws, "AppHtml", "js", "demo.js")));
 
+                // a repository address shorter than "http://"
+                Directory.SetCurrentDirectory(ws);
+                Directory.CreateDirectory("r");
+                form.Controls["repositoryTxt"].Text = "r";
+                form.Controls["packageTxt"].Text = Packages.Write("r", Guid.NewGuid(), Packages.Json(Guid.NewGuid(), Guid.NewGuid(), Packages.AppHTML)).packageFileName;
+                Assert.Equal("Package installed", Packages.CloseDialogs(((Button)form.Controls["installBtn"]).PerformClick)[1]);
+
                 form.Controls["workspaceTxt"].Text = "";
                 texts = Packages.CloseDialogs(((Button)form.Controls["installBtn"]).PerformClick);
                 Assert.StartsWith("Unable to open workspace", Assert.Single(texts));
