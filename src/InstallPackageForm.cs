@@ -77,8 +77,7 @@ namespace dfPackageClient
 
         private void _worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            object userState = e.UserState;
-            logMessages.AppendText(userState + "\n");
+            logMessages.AppendText(e.UserState + "\n");
         }
 
         private void _worker_RunWorkerCompleted(object sender,
@@ -541,8 +540,7 @@ namespace dfPackageClient
                                             _worker.ReportProgress(0, "Registering Binary for COM Load Library failed");
                                         }
 
-                                        IntPtr pfn = IntPtr.Zero;
-                                        pfn = GetProcAddress(hModule, "DllRegisterServer");
+                                        IntPtr pfn = GetProcAddress(hModule, "DllRegisterServer");
                                         if (pfn == IntPtr.Zero)
                                         {
                                             _worker.ReportProgress(0, "Unable to get required API from DLL");
