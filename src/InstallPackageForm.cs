@@ -106,13 +106,13 @@ namespace dfPackageClient
 
         private void DoAsyncInstall(object sender, DoWorkEventArgs e)
         {
-            InstallPackageForm newForm = e.Argument as InstallPackageForm;
-            if (newForm == null)
+            InstallPackageForm installForm = e.Argument as InstallPackageForm;
+            if (installForm == null)
             {
                 throw new Exception("Error Installing");
             }
 
-            dfPackageVersion pv = newForm.packageVersion;
+            dfPackageVersion pv = installForm.packageVersion;
             _worker.ReportProgress(0, "Installing Package [" + pv.Package.Name + "]");
 
             _worker.ReportProgress(10, "Downloading Package from repository");
@@ -300,12 +300,12 @@ namespace dfPackageClient
             dfPackageInfo pkgconfig;
 
             // get package.json from package
-            Chilkat.ZipEntry fe = zip.FirstMatchingEntry("package.json");
-            if (fe == null)
+            Chilkat.ZipEntry packageJsonEntry = zip.FirstMatchingEntry("package.json");
+            if (packageJsonEntry == null)
             {
                 throw new Exception("Not a valid package!", new Exception("unable to find package.json"));
             }
-            string pkgJSON = fe.UnzipToString(0, "utf-8");
+            string pkgJSON = packageJsonEntry.UnzipToString(0, "utf-8");
             if (string.IsNullOrEmpty(pkgJSON))
             {
                 throw new Exception("Not a valid package!", new Exception("unable to read package.json"));
@@ -356,8 +356,8 @@ namespace dfPackageClient
                         {
                             throw new Exception("Not a valid package!", new Exception("LibWS File entry missing"));
                         }
-                        Chilkat.ZipEntry fe1 = zip.FirstMatchingEntry(component.LibWS.File);
-                        if (fe1 == null)
+                        Chilkat.ZipEntry componentEntry = zip.FirstMatchingEntry(component.LibWS.File);
+                        if (componentEntry == null)
                         {
                             throw new Exception("Not a valid package!", new Exception("LibWS component file missing"));
                         }
@@ -385,7 +385,7 @@ namespace dfPackageClient
                             throw new Exception("Unable to create folder for library workspace!");
                         }
 
-                        fe1.ExtractInto(extractPath);
+                        componentEntry.ExtractInto(extractPath);
 
                         // open the component .zip with Chilkat
                         string tempComponentpath = CombineWithinFolder(extractPath, component.LibWS.File);
